@@ -12,7 +12,6 @@ using Android.Content.PM;
 using System.Collections.Generic;
 using NavigationStarter.Navigaitor;
 using Android.Support.V4.App;
-using NavigationStarter.InstalledApp;
 using NavigationStarter.Utils;
 using NavigationStarter.EventManager;
 using System.Threading.Tasks;
@@ -63,11 +62,8 @@ namespace NavigationStarter
             }
             else
             {
+                // RequestMandatoryPermissions above has already asked again for what is missing.
                 Toast.MakeText(this, "יש לאפשר את כל ההרשאות!", ToastLength.Long).Show();
-
-                // This call repeats the request that RequestMandatoryPermissions already sent on
-                // the line above, so the dialog can be requested twice.
-                RequestMandatoryPermissions();
             }
 
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);

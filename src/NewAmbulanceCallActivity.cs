@@ -5,6 +5,7 @@ using Android.Widget;
 using Newtonsoft.Json;
 using NavigationStarter.EventManager;
 using NavigationStarter.Navigaitor;
+using NavigationStarter.Navigators;
 using NavigationStarter.Utils;
 
 namespace NavigationStarter

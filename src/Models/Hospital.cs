@@ -1,0 +1,10 @@
+using Xamarin.Essentials;
+
+namespace NavigationStarter.Models
+{
+    public class Hospital
+    {
+        public string Name { get; set; }
+        public Location Location { get; set; }
+    }
+}
