@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -47,7 +48,7 @@ public class Activity : Context
 
     internal void Create()
     {
-        ActionBar = new ActionBar { Title = Host.Text(GetType().GetCustomAttributes(typeof(ActivityAttribute), false).Cast<ActivityAttribute>().First().Label) };
+        ActionBar = new ActionBar { Title = Host.Text(GetType().GetCustomAttribute<ActivityAttribute>().Label) };
         OnCreate(null);
         OnCreateOptionsMenu(Menu = new Menu());
     }

@@ -143,7 +143,11 @@ public static class Host
 
     internal static void Back()
     {
-        if (!Away) Top?.Finish();
+        if (!Away)
+        {
+            Top?.Finish();
+            return;
+        }
         Away = false;
         Resume();
     }
