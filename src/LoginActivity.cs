@@ -77,19 +77,16 @@ namespace NavigationStarter
             var progBar = FindViewById<ProgressBar>(Resource.Id.requestInProgress);
             progBar.Visibility = ViewStates.Visible;
 
-            // Login runs on a pool thread, so any UI work inside it must go through RunOnUiThread,
-            // as the toast below does.
-            await Task.Run(async () =>
-            {
-                await Login();
-            });
+            // Login starts on the UI thread, where it reads the views; after its awaits, UI work
+            // still goes through RunOnUiThread, as the toast below does.
+            await Login();
 
             progBar.Visibility = ViewStates.Invisible;
         }
 
         async Task Login()
         {
-            // Text is read from the EditText views off the UI thread; the device UID is sent with
+            // Text is read from the EditText views on the UI thread; the device UID is sent with
             // the credentials.
             AR_LoginTablet login = new AR_LoginTablet()
             {

@@ -10,6 +10,7 @@ using Android.Support.V4.Content;
 using Android;
 using Android.Content.PM;
 using System.Collections.Generic;
+using System.Linq;
 using NavigationStarter.Navigaitor;
 using Android.Support.V4.App;
 using NavigationStarter.Utils;
@@ -23,8 +24,8 @@ using NavigationStarter.Models;
 namespace NavigationStarter
 {
     /// <summary>
-    /// Launcher activity. Setup waits for runtime permissions: Init runs only from OnResume or the
-    /// permission callback once every mandatory permission is granted.
+    /// Launcher activity. Setup waits for runtime permissions: Init runs only from OnResume, once
+    /// every mandatory permission is granted.
     /// </summary>
     [Activity(Label = "@string/app_name", MainLauncher = true, Theme = "@style/AppTheme")]
     public class MainActivity : Activity
@@ -33,6 +34,8 @@ namespace NavigationStarter
         SharedPrefManager prefManager;
         ImageView connectedImageView;
         bool isUsageStatsPermissionGranted;
+        bool permissionsRefused;
+        NetworkStatusBroadcastReceiver broadcastReceiver;
         readonly List<string> MandatoryPermissions = new List<string>()
         {
             Manifest.Permission.WriteExternalStorage,
@@ -49,20 +52,17 @@ namespace NavigationStarter
         }
 
         /// <summary>
-        /// Rechecks every permission rather than reading grantResults; while any are missing it
-        /// asks again and shows a toast.
+        /// OnResume follows this callback: it runs Init once everything is granted and asks again
+        /// for what is missing. Here a denial shows a toast, and a denied permission with no
+        /// rationale to show (the user chose not to be asked again) stops the asking.
         /// </summary>
         public override void OnRequestPermissionsResult(int requestCode,
             string[] permissions, [GeneratedEnum] Permission[] grantResults)
         {
-            if (RequestMandatoryPermissions())
+            if (grantResults.Any(result => result != Permission.Granted))
             {
-                // Got all permssions
-                Init();
-            }
-            else
-            {
-                // RequestMandatoryPermissions above has already asked again for what is missing.
+                permissionsRefused = permissions.Where((permission, i) => grantResults[i] != Permission.Granted)
+                    .Any(permission => !ShouldShowRequestPermissionRationale(permission));
                 Toast.MakeText(this, "יש לאפשר את כל ההרשאות!", ToastLength.Long).Show();
             }
 
@@ -70,9 +70,9 @@ namespace NavigationStarter
         }
 
         /// <summary>
-        /// Returns true only when nothing is missing. Otherwise it requests just the missing
-        /// permissions with request code 1 and returns false, and the result comes back through
-        /// OnRequestPermissionsResult.
+        /// Returns true only when nothing is missing. Otherwise, unless the user refused to be asked
+        /// again, it requests just the missing permissions with request code 1, and the result comes
+        /// back through OnRequestPermissionsResult; it returns false.
         /// </summary>
         private bool RequestMandatoryPermissions()
         {
@@ -88,7 +88,10 @@ namespace NavigationStarter
 
             if (permissionToRequest.Count > 0)
             {
-                RequestPermissions(permissionToRequest.ToArray(), 1);
+                if (!permissionsRefused)
+                {
+                    RequestPermissions(permissionToRequest.ToArray(), 1);
+                }
                 return false;
             }
 
@@ -96,9 +99,8 @@ namespace NavigationStarter
         }
 
         /// <summary>
-        /// Init can run many times, on each resume and after each permission result, so everything
-        /// it sets up runs again each time, including adding click handlers and registering a new
-        /// connectivity receiver.
+        /// Init runs on each resume once the permissions are granted, so what it sets up runs again
+        /// each time; the connectivity receiver is replaced, not added to.
         /// </summary>
         private void Init()
         {
@@ -113,15 +115,15 @@ namespace NavigationStarter
                 prefManager.PutString("CONNECTION_LOG", "הכל");
             }
 
-            // The token check starts LoginActivity but does not return, so the main layout is
-            // still built underneath. It is repeated below, so a missing token can start login
-            // twice in one Init.
+            // Without a token the login activity is started once and Init stops here; the next
+            // Init with a token sets up the rest.
             if (prefManager.GetString("TOKEN") == null)
             {
                 // Start login activity
                 Log.LogInfo("No token found. Starting login activity");
                 RemoteLogger.Instance.LogInfo("No token foudn, Starting login activity", App.GetAmbulnaceNum(), "Init");
                 StartActivity(new Intent(this, typeof(LoginActivity)));
+                return;
             }
 
             SetContentView(Resource.Layout.activity_main);
@@ -162,10 +164,14 @@ namespace NavigationStarter
             navToJalvetraBtn.Click += NavToJalvetraBtn_Click;
 
             connectedImageView = FindViewById<ImageView>(Resource.Id.isConnectedImageView);
-            var broadcastReceiver = new NetworkStatusBroadcastReceiver();
+            // Registered on the application context; the one from an earlier Init is unregistered
+            // first, and the last one in OnDestroy.
+            if (broadcastReceiver != null)
+            {
+                global::Android.App.Application.Context.UnregisterReceiver(broadcastReceiver);
+            }
+            broadcastReceiver = new NetworkStatusBroadcastReceiver();
             broadcastReceiver.ConnectionStatusChanged += BroadcastRec_ConnectionStatusChanged;
-            // Registered on the application context and never unregistered here, so it outlives
-            // this activity. Each Init call adds another receiver and another handler.
             global::Android.App.Application.Context.RegisterReceiver(broadcastReceiver, new IntentFilter(ConnectivityManager.ConnectivityAction));
 
             if (prefManager.GetString("TOKEN") == null)
@@ -346,6 +352,10 @@ namespace NavigationStarter
 
             // Stop pinging:
             HandlePinging(NetworkMonitorService.ACTION_STOP);
+            if (broadcastReceiver != null)
+            {
+                global::Android.App.Application.Context.UnregisterReceiver(broadcastReceiver);
+            }
 
             base.OnDestroy();
         }
@@ -395,8 +405,8 @@ namespace NavigationStarter
                 {
                     Log.LogInfo($"Found new call with id {call.Id}");
                     RemoteLogger.Instance.LogInfo($"Found new call with id {call.Id}", App.GetAmbulnaceNum(), "AskForNewAddress");
-                    // A call found here opens the call screen; no call and any error both show the
-                    // same "no new calls" toast.
+                    // A call found here opens the call screen; no call shows the "no new calls"
+                    // toast, and an error shows its message.
                     StartActivity(Activities.CreateNewAmbulanceIntent(this, call));
                 }
                 else
@@ -414,7 +424,7 @@ namespace NavigationStarter
                 RemoteLogger.Instance.LogExecption(e.GetBaseException().Message, App.GetAmbulnaceNum(), e, "AskForNewAddress");
                 RunOnUiThread(() =>
                 {
-                    Toast.MakeText(this, "אין הזנקות חדשות", ToastLength.Long).Show();
+                    Toast.MakeText(this, e.Message, ToastLength.Long).Show();
                 });
             }
             finally

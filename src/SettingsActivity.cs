@@ -29,6 +29,7 @@ namespace NavigationStarter
         /// activity asks again.
         /// </summary>
         private bool isAuthed;
+        private Dialog passwordDialog;
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -158,9 +159,9 @@ namespace NavigationStarter
         protected override void OnResume()
         {
             base.OnResume();
-            // Runs on every resume, so returning from another app re-prompts until a correct
-            // password has been given in this instance.
-            if (!isAuthed)
+            // Runs on every resume, so returning from another app prompts again, unless the prompt
+            // is still open, until a correct password has been given in this instance.
+            if (!isAuthed && passwordDialog?.IsShowing != true)
             {
                 ShowPasswordDialog(false);
             }
@@ -218,7 +219,7 @@ namespace NavigationStarter
         private void ShowPasswordDialog(bool wrongPassword = false)
         {
             var passwordEditText = new Android.Widget.EditText(this);
-            passwordEditText.InputType = Android.Text.InputTypes.TextVariationPassword;
+            passwordEditText.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextVariationPassword;
 
             var titleView = new Android.Widget.TextView(this);
             int titleId = wrongPassword ? Resource.String.password_wrong : Resource.String.password_prompt;
@@ -263,8 +264,8 @@ namespace NavigationStarter
                 ShowPasswordDialog(false);
             };
 
-            Dialog dialog = builder.Create();
-            dialog.Show();
+            passwordDialog = builder.Create();
+            passwordDialog.Show();
         }
     }
 }

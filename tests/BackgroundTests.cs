@@ -14,6 +14,10 @@ public class BackgroundTests : AppTest
         Prefs.PutInt(Consts.Pref.POLLING_INTERVAL, 1);
         Assert.Contains("open: android.settings.USAGE_ACCESS_SETTINGS", Run("ok"));
         Assert.Contains("foreground: NavigationStarter: ממתין להזנקה", Run("back"));
+        var log = Path.Combine(AppContext.BaseDirectory, "logs", "app.log");
+        var start = File.ReadAllText(log).Length;
+        Run("network", "wait 0.5");
+        Assert.Single(File.ReadAllText(log)[start..].Split("connection status changed").Skip(1));
 
         Serve(Call101);
         var shown = Run("wait 2");
@@ -34,7 +38,7 @@ public class BackgroundTests : AppTest
         Prefs.PutString(Consts.Pref.CONNECTION_LOG, Modes.STATUS_CHANGED);
         Prefs.PutInt(Consts.Pref.CONNECTION_INTERVAL, 1);
 
-        Run("ok", "wait 2.5");
+        Run("ok", "type usernameEditText crew1", "type passwordEditText 1111", "tap loginBtn", "wait 2.5");
         StopServer();
         Run("wait 2.5");
 

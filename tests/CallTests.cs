@@ -34,5 +34,7 @@ public class CallTests : AppTest
         LogIn();
 
         Assert.Contains("toast: אין הזנקות חדשות", Run("tap askForNewAddrBtn", "wait 1"));
+        StopServer();
+        Assert.Contains("toast: Connection refused", Run("tap askForNewAddrBtn", "wait 1"));
     }
 }

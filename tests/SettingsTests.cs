@@ -13,7 +13,8 @@ public class SettingsTests : AppTest
         Run("ok");
 
         Assert.Contains("dialog: סיסמה שגויה, נסה שוב", Run("menu action_settings", "ok wrong"));
-        Run("ok 4321", "check playSoundSwitch on", "check navByAddressSwitch off", "pick connectionLogSpinner 3", "pick timeoutSpinner 0", "back");
+        Assert.Contains("entry: EditText \"••••\"", Run("ok 4321"));
+        Run("check playSoundSwitch on", "check navByAddressSwitch off", "pick connectionLogSpinner 3", "pick timeoutSpinner 0", "back");
         var shown = Run("menu action_settings", "ok 4321");
 
         Assert.Contains("playSoundSwitch: Switch \"השמעת צליל\" on", shown);

@@ -8,19 +8,13 @@ namespace NavigationStarter.Tests;
 public class StartAndLoginTests : AppTest
 {
     [Fact]
-    public void AllowedPermissionsBuildTheMainScreenUnderTheLogin()
+    public void AllowedPermissionsOpenOneLogin()
     {
         Serve();
         Assert.Contains("dialog: Allow com.navigationstarter to use", StartPhone());
 
-        var shown = Run("ok");
-
-        Assert.Contains("== Login (LoginActivity)", shown);
-        var main = Host.Stack[0];
-        Assert.IsType<MainActivity>(main);
-        Assert.Equal("1.0", main.FindViewById<TextView>(Resource.Id.versionTextView).Text);
-        Assert.Equal(Environment.MachineName, main.FindViewById<TextView>(Resource.Id.deviceNameTextView).Text);
-        Assert.Equal(Resource.Drawable.ic_connected, main.FindViewById<ImageView>(Resource.Id.isConnectedImageView).Resource);
+        Assert.Contains("== Login (LoginActivity)", Run("ok"));
+        Assert.Equal([typeof(MainActivity), typeof(LoginActivity)], Host.Stack.Select(a => a.GetType()));
     }
 
     [Fact]
@@ -33,6 +27,8 @@ public class StartAndLoginTests : AppTest
 
         Assert.Contains("toast: יש לאפשר את כל ההרשאות!", shown);
         Assert.Single(Host.Top.Dialogs);
+        Assert.Single(Run("cancel").Split("toast:").Skip(1));
+        Assert.Empty(Host.Top.Dialogs);
     }
 
     [Fact]
@@ -44,6 +40,9 @@ public class StartAndLoginTests : AppTest
 
         Assert.Contains("== ממתין להזנקה (MainActivity)", shown);
         Assert.Contains("ambulanceNumberTextView: TextView \"101\"", shown);
+        Assert.Contains("versionTextView: TextView \"1.0\"", shown);
+        Assert.Contains($"deviceNameTextView: TextView \"{Environment.MachineName}\"", shown);
+        Assert.Equal(Resource.Drawable.ic_connected, Host.Top.FindViewById<ImageView>(Resource.Id.isConnectedImageView).Resource);
         Assert.NotNull(Prefs.GetString(Consts.Pref.TOKEN));
         Assert.Equal("101", Prefs.GetString(Consts.PREF_AMBULANCE_NUM));
     }

@@ -63,6 +63,7 @@ public class Activity : Context
     public void RunOnUiThread(Action action) => Host.Post(action);
     public void Finish() => Host.Finish(this);
     public void RequestPermissions(string[] permissions, int requestCode) => Host.RequestPermissions(this, permissions, requestCode);
+    public bool ShouldShowRequestPermissionRationale(string permission) => Host.Denials(permission) == 1;
 }
 
 public enum StartCommandResult { Sticky = 1, NotSticky = 2 }
@@ -98,6 +99,7 @@ public class Dialog
 {
     internal Context Owner;
     public void Show() => (Owner as Activity)?.Dialogs.Add((AlertDialog)this);
+    public bool IsShowing => (Owner as Activity)?.Dialogs.Contains(this) == true;
 }
 
 public class AlertDialog : Dialog

@@ -26,6 +26,7 @@ namespace Android.Content
         public void StartService(Intent service) => Host.StartService(service);
         public void StartForegroundService(Intent service) => Host.StartService(service);
         public void RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => Host.RegisterReceiver(receiver, filter);
+        public void UnregisterReceiver(BroadcastReceiver receiver) => Host.UnregisterReceiver(receiver);
         public object GetSystemService(string name) => name == NotificationService ? new NotificationManager() : new AppOpsManager();
     }
 

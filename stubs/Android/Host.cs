@@ -195,19 +195,31 @@ public static class Host
             if (filter.Action == action) receiver.OnReceive(Application.Context, new Intent(action));
     });
 
-    internal static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
+    internal static void UnregisterReceiver(BroadcastReceiver receiver) => receivers.RemoveAll(r => r.Receiver == receiver);
+
+    /// The system's request screen covers the activity until it answers; the activity then resumes. As on Android
+    /// 11, a permission denied twice is not asked for again, and the answer comes at once.
+    internal static void RequestPermissions(Activity activity, string[] permissions, int requestCode) => Post(() =>
     {
+        var host = Prefs("host");
         void Answer(bool allow)
         {
-            if (allow) foreach (var permission in permissions) Prefs("host").PutBoolean(permission, true);
+            foreach (var permission in permissions)
+                if (allow) host.PutBoolean(permission, true);
+                else host.PutInt("denials:" + permission, Denials(permission) + 1);
             activity.OnRequestPermissionsResult(requestCode, permissions, permissions.Select(_ => allow ? Permission.Granted : Permission.Denied).ToArray());
+            Resume();
         }
-        new AlertDialog.Builder(activity)
+        Pause();
+        if (permissions.All(permission => Denials(permission) >= 2)) Answer(false);
+        else new AlertDialog.Builder(activity)
             .SetTitle($"Allow {activity.PackageName} to use {string.Join(", ", permissions)}?")
             .SetPositiveButton("Allow", (s, e) => Answer(true))
             .SetNegativeButton("Deny", (s, e) => Answer(false))
             .Create().Show();
-    }
+    });
+
+    internal static int Denials(string permission) => Prefs("host").GetInt("denials:" + permission, 0);
 
     internal static SharedPreferences Prefs(string name)
     {

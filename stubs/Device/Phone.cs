@@ -81,7 +81,11 @@ public class Phone
                 if (command == "cancel") dialog.OnNegative?.Invoke(dialog, new DialogClickEventArgs());
                 else
                 {
-                    if (dialog.View is EditText edit) edit.Text = rest;
+                    if (dialog.View is EditText edit)
+                    {
+                        edit.Text = rest;
+                        Host.Print("  entry: " + Describe(edit));
+                    }
                     dialog.OnPositive?.Invoke(dialog, new DialogClickEventArgs());
                 }
                 break;
@@ -117,6 +121,8 @@ public class Phone
             Switch s => $"Switch \"{s.Text}\" {(s.Checked ? "on" : "off")}",
             Spinner s => $"Spinner selected {s.Selected}: {s.SelectedItem}" + Items(s),
             AdapterView list => "ListView" + Items(list),
+            EditText e when e.InputType.HasFlag(Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextVariationPassword)
+                => $"EditText \"{new string('•', e.Text.Length)}\"",
             ImageView image => "ImageView " + Host.Name(image.Resource),
             TextView t => $"{view.GetType().Name} \"{t.Text}\"",
             _ => view.GetType().Name
