@@ -25,7 +25,6 @@ namespace NavigationStarter
                 if (logFactory == null)
                 {
                     var configPath = "assets/NLog.config";
-                    var config = new NLog.Config.XmlLoggingConfiguration(configPath);
                     logFactory = new LogFactory(new XmlLoggingConfiguration(configPath));
                 }
                 return logFactory;
@@ -94,8 +93,7 @@ namespace NavigationStarter
             var target = ((NLog.Targets.Wrappers.AsyncTargetWrapper)NLog.LogManager.Configuration.FindTargetByName("LogFiles")).WrappedTarget as FileTarget;
             // The file name is a layout rendered against a blank event, so the path can change
             // over time, such as when the name contains a date.
-            var currActiveLogFilePath = target.FileName.Render(new LogEventInfo());
-            return currActiveLogFilePath;
+            return target.FileName.Render(new LogEventInfo());
         }
     }
 }
