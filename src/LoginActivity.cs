@@ -41,8 +41,8 @@ namespace NavigationStarter
 
         protected override void OnResume()
         {
-            var testImageView = FindViewById<TextView>(Resource.Id.testTextView);
-            testImageView.Visibility = App.IsTestMode(this) ? ViewStates.Visible : ViewStates.Invisible;
+            var testTextView = FindViewById<TextView>(Resource.Id.testTextView);
+            testTextView.Visibility = App.IsTestMode(this) ? ViewStates.Visible : ViewStates.Invisible;
             base.OnResume();
         }
 

@@ -187,14 +187,13 @@ namespace NavigationStarter
             {
                 // Start login activity
                 Log.LogInfo("No ambulance number found. Starting login activity");
-                Intent intentt = new Intent(this, typeof(LoginActivity));
-                StartActivity(intentt);
+                StartActivity(new Intent(this, typeof(LoginActivity)));
             }
             else
             {
                 // Display ambulance number
                 var ambulanceNumberTextView = FindViewById<TextView>(Resource.Id.ambulanceNumberTextView);
-                ambulanceNumberTextView.Text = ambulanceNumber.ToString();
+                ambulanceNumberTextView.Text = ambulanceNumber;
             }
 
             // Usage access is a special permission granted in system settings, not through the
@@ -324,10 +323,10 @@ namespace NavigationStarter
                 Init();
             }
 
-            var testImageView = FindViewById<TextView>(Resource.Id.testTextView);
-            if (testImageView != null)
+            var testTextView = FindViewById<TextView>(Resource.Id.testTextView);
+            if (testTextView != null)
             {
-                testImageView.Visibility = App.IsTestMode(this) ? ViewStates.Visible : ViewStates.Invisible;
+                testTextView.Visibility = App.IsTestMode(this) ? ViewStates.Visible : ViewStates.Invisible;
             }
         }
 
